@@ -19,9 +19,8 @@ namespace MaxTool
             watermark = waterma;
             Bitmap bmp = new Bitmap(SelectionRectangle.Width, SelectionRectangle.Height);
             Graphics grap = Graphics.FromImage(bmp);
-            // Copying always starts at the screen origin; only the rectangle's size is used, not
-            // its position.
-            grap.CopyFromScreen(Point.Empty, Point.Empty, SelectionRectangle.Size);
+            // Copies the selected rectangle of the screen, from its position, to the bitmap's origin.
+            grap.CopyFromScreen(SelectionRectangle.Location, Point.Empty, SelectionRectangle.Size);
             
             bmp.SetResolution(20,20);
             return ResizeImage(bmp, Sz);
