@@ -44,9 +44,9 @@ namespace web
         {
             string newValue = Value;
         
-            newValue.Replace("\r", "");
-            newValue.Replace("\n", "");
-            newValue.Replace("\r\n","");
+            newValue = newValue.Replace("\r", "");
+            newValue = newValue.Replace("\n", "");
+            newValue = newValue.Replace("\r\n","");
             
             newValue = newValue.Replace("\t", "");
             newValue = newValue.Replace("\"", "'");
@@ -77,6 +77,7 @@ namespace web
                 Stream streamResponse = response.GetResponseStream();
                 StreamReader streamRead = new StreamReader(streamResponse);
                 String Response = RemoveTags(streamRead.ReadToEnd());
+                response.Close();
                 if (Response != "")
                 {
                     StringReader stream = new StringReader(Response);
@@ -164,6 +165,7 @@ namespace web
                 Stream streamResponse = response.GetResponseStream();
                 StreamReader streamRead = new StreamReader(streamResponse);
                 String Response = RemoveTags(streamRead.ReadToEnd());
+                response.Close();
                 if (Response != "")
                 {
                     StringReader stream = new StringReader(Response);
@@ -257,6 +259,7 @@ namespace web
                 Stream streamResponse = response.GetResponseStream();
                 StreamReader streamRead = new StreamReader(streamResponse);
                 String Response = RemoveTags(streamRead.ReadToEnd());
+                response.Close();
                 if (Response != "")
                 {
                     StringReader stream = new StringReader(Response);
@@ -367,6 +370,7 @@ namespace web
                 Stream streamResponse = response.GetResponseStream();
                 StreamReader streamRead = new StreamReader(streamResponse);
                 String Response = RemoveTags(streamRead.ReadToEnd());
+                response.Close();
                 
                 if (Response != "")
                 {
@@ -461,6 +465,7 @@ namespace web
                 Stream streamResponse = response.GetResponseStream();
                 StreamReader streamRead = new StreamReader(streamResponse);
                 String Response = RemoveTags(streamRead.ReadToEnd());
+                response.Close();
                 if (Response != "")
                 {
                     StringReader stream = new StringReader(Response);
@@ -544,6 +549,7 @@ namespace web
                 Stream streamResponse = response.GetResponseStream();
                 StreamReader streamRead = new StreamReader(streamResponse);
                 sresult = RemoveTags(streamRead.ReadToEnd());
+                response.Close();
             }
             catch (Exception e)
             {

@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using web;
+using Xunit;
+
+public class WebTests
+{
+    readonly webserver server;
+
+    public WebTests()
+    {
+        server = new webserver(Stubs.WebUrl);
+    }
+
+    userinfo Login(webserver client, string user, string password)
+    {
+        return Stubs.Answer<userinfo>(done => { client.user_loginEvent += (s, e) => done(e); client.user_loginAsync(user, password); });
+    }
+
+    projectinfo[] Projects(params string[] args)
+    {
+        return Stubs.Answer<projectinfo[]>(done =>
+        {
+            server.project_infoEvent += (s, e) => done(e);
+            if (args.Length == 1) server.project_infoAsync(args[0]); else server.project_infoAsync(args[0], args[1]);
+        });
+    }
+
+    string StartWork(string uid, string pid)
+    {
+        projectwork work = Stubs.Answer<projectwork>(done => { server.projectworkEvent += (s, e) => done(e); server.projectwork_startAsync(uid, pid, "1", "begin"); });
+        Assert.True(work.Success);
+        return work.ProjectWorkId;
+    }
+
+    projectwork StopWork(string pwid)
+    {
+        return Stubs.Answer<projectwork>(done => { server.projectworstopkEvent += (s, e) => done(e); server.projectwork_stopAsync(pwid, "done"); });
+    }
+
+    int Upload(string pwid, string picData)
+    {
+        return Stubs.Answer<int>(done => { server.uploadSnapShotEvent += (s, e) => done(e); server.uploadSnapShotAsync(pwid, picData); });
+    }
+
+    [Fact]
+    public void SettingsAnswerTheServiceSettings()
+    {
+        appsetting settings = Stubs.Answer<appsetting>(done => { server.AppSettingEvent += (s, e) => done(e); server.AppSettingAsync(); });
+        Assert.True(settings.Success);
+        Assert.Equal("http://tracker.test/about", settings.AboutUrl);
+        Assert.Equal("http://tracker.test/forgot", settings.ForgotUrl);
+        Assert.Equal("http://tracker.test/help", settings.HelpUrl);
+        Assert.Equal("http://tracker.test/signup", settings.NewAccoutUrl);
+        Assert.Equal("Time Tracker", settings.WaterMark);
+    }
+
+    [Fact]
+    public void LoginAnswersTheUser()
+    {
+        userinfo user = Login(server, "anna", "secret");
+        Assert.True(user.Success);
+        Assert.Equal("1", user.User_Id);
+        Assert.Equal("anna", user.User);
+        Assert.Equal("Anna Berg", user.UserName);
+        Assert.Equal("anna@tracker.test", user.Eamil);
+        Assert.Equal("http://tracker.test/report/1", user.ReportUrl);
+        Assert.Equal("http://tracker.test/profile/1", user.ProfileUrl);
+    }
+
+    [Fact]
+    public void LoginErrorsTellAWrongPasswordFromNoServer()
+    {
+        userinfo wrong = Login(server, "anna", "wrong");
+        Assert.False(wrong.Success);
+        Assert.Equal("Invalid User/Password !", wrong.Error);
+        userinfo unreachable = Login(new webserver("http://127.0.0.1:1/"), "anna", "secret");
+        Assert.False(unreachable.Success);
+        Assert.Equal("Connection Error !", unreachable.Error);
+    }
+
+    [Fact]
+    public void ProjectsAnswerTheUsersProjects()
+    {
+        projectinfo[] projects = Projects("1");
+        Assert.True(projects[0].Success);
+        Assert.Equal(new[] { "10", "11" }, projects.Select(p => p.ProjectId));
+        projectinfo shop = projects[0];
+        Assert.Equal("Web shop", shop.ProjectTitle);
+        Assert.Equal("Nordic Goods", shop.ProjectBy);
+        Assert.Equal("Shop front andcheckout.", shop.ProjectDesc);   // line breaks are dropped
+        Assert.Equal("10", shop.ProjectCapTime);
+        Assert.Equal("600", shop.ProjectCapHight);
+        Assert.Equal("800", shop.ProjectCapWidth);
+    }
+
+    [Fact]
+    public void ProjectsFollowTheOrderAsked()
+    {
+        Assert.Equal(new[] { "11", "10" }, Projects("1", "project_title").Select(p => p.ProjectId));
+    }
+
+    [Fact]
+    public void StartWorkAnswersANewWork()
+    {
+        string first = StartWork("1", "10");
+        string second = StartWork("1", "11");
+        Assert.NotEqual(first, second);
+        Assert.True(int.Parse(first) > 0);
+    }
+
+    [Fact]
+    public void StopWorkAnswersThatWorkOnlyOnce()
+    {
+        string pwid = StartWork("2", "20");
+        projectwork stopped = StopWork(pwid);
+        Assert.True(stopped.Success);
+        Assert.Equal(pwid, stopped.ProjectWorkId);
+        Assert.False(StopWork(pwid).Success);
+        Assert.False(StopWork("9999").Success);
+    }
+
+    [Fact]
+    public void UploadStoresThePictureOfAStartedWork()
+    {
+        string pwid = StartWork("1", "10");
+        byte[] picture = { 0xFF, 0xD8, 0xFF, 0xE0, 0x00, 0x10, 0x4A, 0x46, 0x49, 0x46, 0xFB, 0xEF };
+        Assert.Equal(1, Upload(pwid, Convert.ToBase64String(picture)));
+        Assert.Equal(2, Upload(pwid, Convert.ToBase64String(picture)));
+        Assert.Equal(picture, File.ReadAllBytes(Path.Combine(Stubs.Pictures, "work" + pwid + "_2.jpg")));
+        Assert.Equal(0, Upload("9999", Convert.ToBase64String(picture)));
+    }
+}
