@@ -7,11 +7,13 @@ using Xunit;
 static class Stubs
 {
     public static readonly string WebUrl = "http://127.0.0.1:18088/";
+    public static readonly string SqlConnection = "Data Source=127.0.0.1,11433;User ID=test;Password=test;";
     public static readonly string Pictures = Path.Combine(Path.GetTempPath(), "stub-pictures-" + Guid.NewGuid().ToString("N"));
 
     static Stubs()
     {
         new stubs.WebService(18088, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml"), Pictures).Start();
+        new stubs.SqlServer(11433).Start();
     }
 
     // Makes one call and waits for the event that answers it.

@@ -37,21 +37,27 @@ namespace MaxTool.Data
         }
 
         /// <summary>
-        /// Unlike update and delete, exceptions here reach the caller, and a failed ExecuteNonQuery
-        /// leaves the connection open, so the next Open on this instance throws.
+        /// Unlike update and delete, exceptions here reach the caller; a failed ExecuteNonQuery
+        /// still closes the connection.
         /// </summary>
         public bool InsertCommand(string Query)
         {
             cmd.CommandText = Query;
             dap.InsertCommand = cmd;
             con.Open();
-            dap.InsertCommand.ExecuteNonQuery();
-            con.Close();
+            try
+            {
+                dap.InsertCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                con.Close();
+            }
             return true;
         }
 
         /// <summary>
-        /// Returns false on any failure; the connection stays open if the failure came after Open.
+        /// Returns false on any failure, with the connection closed.
         /// </summary>
         public bool UpdateCommand(string Query)
         {
@@ -66,6 +72,7 @@ namespace MaxTool.Data
             }
             catch (Exception exep)
             {
+                con.Close();
                 return false;
             }
         }
@@ -83,6 +90,7 @@ namespace MaxTool.Data
             }
             catch (Exception exep)
             {
+                con.Close();
                 return false;
             }
         }
