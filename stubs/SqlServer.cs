@@ -69,7 +69,7 @@ namespace stubs
                     else if (type == 0x01)
                     {
                         int headers = BitConverter.ToInt32(message, 0);   // ALL_HEADERS comes first
-                        Batch(w, answer, Encoding.Unicode.GetString(message, headers, message.Length - headers));
+                        Batch(w, Encoding.Unicode.GetString(message, headers, message.Length - headers));
                     }
                     else
                         Done(w, 0, 0, 0);
@@ -140,7 +140,7 @@ namespace stubs
             Done(w, 0, 0, 0);
         }
 
-        void Batch(BinaryWriter w, MemoryStream answer, string sql)
+        void Batch(BinaryWriter w, string sql)
         {
             try
             {
@@ -165,7 +165,7 @@ namespace stubs
             }
             catch (Exception e)
             {
-                answer.SetLength(0);
+                w.BaseStream.SetLength(0);
                 Error(w, e.Message);
                 Done(w, 0x02, 0, 0);
             }
