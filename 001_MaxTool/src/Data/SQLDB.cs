@@ -113,6 +113,7 @@ namespace MaxTool.Data
             }
             catch
             {
+                con.Close();
                 return false;
             }
         }
@@ -135,6 +136,7 @@ namespace MaxTool.Data
             }
             catch
             {
+                con.Close();
                 return "ERROR";
             }
         }
@@ -197,6 +199,7 @@ namespace MaxTool.Data
             }
             catch
             {
+                con.Close();
                 return dr;
             }
         }   
