@@ -21,9 +21,12 @@ namespace MaxTool
             Graphics grap = Graphics.FromImage(bmp);
             // Copies the selected rectangle of the screen, from its position, to the bitmap's origin.
             grap.CopyFromScreen(SelectionRectangle.Location, Point.Empty, SelectionRectangle.Size);
+            grap.Dispose();
             
             bmp.SetResolution(20,20);
-            return ResizeImage(bmp, Sz);
+            Bitmap resized = ResizeImage(bmp, Sz);
+            bmp.Dispose();
+            return resized;
         }
 
         private static Bitmap ResizeImage(Bitmap mg, Size newSize)
@@ -73,7 +76,10 @@ namespace MaxTool
                 objGraphic.DrawString(watermark, sansFont, semiTransparentBrush, new Point(Convert.ToInt16(width) / 2 - Convert.ToInt16(watsize.Width), Convert.ToInt16(height) / 2 - Convert.ToInt16(watsize.Height)));
                 objGraphic.DrawString(watermark, sansFont, semiTransparentBrush, new Point(20, Convert.ToInt16(height) - 20 - Convert.ToInt16(watsize.Height)));
                 objGraphic.DrawString(watermark, sansFont, semiTransparentBrush, new Point(Convert.ToInt16(width) - 20 - Convert.ToInt16(watsize.Width), Convert.ToInt16(height) - 20 - Convert.ToInt16(watsize.Height)));
+                sansFont.Dispose();
+                semiTransparentBrush.Dispose();
             }             
+            objGraphic.Dispose();
             return bitMap;
         }
 
