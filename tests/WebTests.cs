@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using web;
 using Xunit;
 
@@ -130,5 +131,28 @@ public class WebTests
         Assert.Equal(2, Upload(pwid, Convert.ToBase64String(picture)));
         Assert.Equal(picture, File.ReadAllBytes(Path.Combine(Stubs.Pictures, "work" + pwid + "_2.jpg")));
         Assert.Equal(0, Upload("9999", Convert.ToBase64String(picture)));
+    }
+
+    [Fact]
+    public void StartAndUploadAtOnceEachSendTheirOwnFields()
+    {
+        string pwid = StartWork("1", "10");
+        int pictures = 0;
+        ServicePoint service = ServicePointManager.FindServicePoint(new Uri(Stubs.WebUrl));
+        int limit = service.ConnectionLimit;
+        service.ConnectionLimit = 1;   // the start waits for the settings' connection, the upload for the start's
+        try
+        {
+            projectwork started = Stubs.Answer<projectwork>(done =>
+            {
+                server.projectworkEvent += (s, e) => done(e);
+                server.AppSettingAsync();
+                server.projectwork_startAsync("1", "11", "1", "begin");
+                pictures = Upload(pwid, Convert.ToBase64String(new byte[] { 1, 2, 3 }));
+            });
+            Assert.True(started.Success);
+            Assert.Equal(1, pictures);
+        }
+        finally { service.ConnectionLimit = limit; }
     }
 }

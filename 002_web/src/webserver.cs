@@ -357,8 +357,7 @@ namespace web
             add { projectworkEventHandler_hanlder += value; }
             remove { projectworkEventHandler_hanlder -= value; }
         }
-        byte[] postBytes;
-        private void projectworkComplited(IAsyncResult result)
+        private void projectworkComplited(IAsyncResult result, byte[] postBytes)
         {
             projectwork rusult = new projectwork();
             try
@@ -366,6 +365,7 @@ namespace web
                 HttpWebRequest request = result.AsyncState as HttpWebRequest;
                 Stream postStream = (result.AsyncState as HttpWebRequest).EndGetRequestStream(result);
                 postStream.Write(postBytes, 0, postBytes.Length);
+                postStream.Close();
                 WebResponse response = request.GetResponse();
                 Stream streamResponse = response.GetResponseStream();
                 StreamReader streamRead = new StreamReader(streamResponse);
@@ -426,7 +426,7 @@ namespace web
             datas = datas + "backnote= " + WebUtility.UrlEncode(back_note);
             datas = "key=" + API_KEY + "&action=prowork&" + datas;
             string url = serurl + "index.php";
-            postBytes = Encoding.ASCII.GetBytes(datas);
+            byte[] postBytes = Encoding.ASCII.GetBytes(datas);
 
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
             request.Method = "POST";
@@ -434,7 +434,7 @@ namespace web
             request.KeepAlive = false;
             request.ProtocolVersion = HttpVersion.Version10;
             request.ContentLength = postBytes.Length;
-            request.BeginGetRequestStream(new AsyncCallback(projectworkComplited), request);
+            request.BeginGetRequestStream(result => projectworkComplited(result, postBytes), request);
         }
         public void projectwork_startAsync(string user_id, string project_id, string work_type, string note)
         {
@@ -537,7 +537,7 @@ namespace web
             remove { uploadSnapShotEventHandler_hanlder -= value; }
         }
 
-        private void uploadSnapShotComplited(IAsyncResult result)
+        private void uploadSnapShotComplited(IAsyncResult result, byte[] postBytes)
         {
             string sresult = "0";
             try
@@ -545,6 +545,7 @@ namespace web
                 HttpWebRequest request = result.AsyncState as HttpWebRequest;
                 Stream postStream = (result.AsyncState as HttpWebRequest).EndGetRequestStream(result);
                 postStream.Write(postBytes, 0, postBytes.Length);
+                postStream.Close();
                 WebResponse response = request.GetResponse();
                 Stream streamResponse = response.GetResponseStream();
                 StreamReader streamRead = new StreamReader(streamResponse);
@@ -572,7 +573,7 @@ namespace web
             datas = "key=" + API_KEY + "&action=uploadSnap&" + datas;
             string url = serurl + "index.php";
 
-            postBytes = Encoding.ASCII.GetBytes(datas);
+            byte[] postBytes = Encoding.ASCII.GetBytes(datas);
             HttpWebRequest request = (HttpWebRequest) HttpWebRequest.Create(url);
             request.KeepAlive = false;
             request.ProtocolVersion = HttpVersion.Version10;
@@ -580,7 +581,7 @@ namespace web
             request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
             request.ContentLength = postBytes.Length;
-            request.BeginGetRequestStream(new AsyncCallback(uploadSnapShotComplited), request);
+            request.BeginGetRequestStream(result => uploadSnapShotComplited(result, postBytes), request);
         }
 
         // ---------------- end -------------------
