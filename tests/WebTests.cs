@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using web;
 using Xunit;
 
@@ -45,6 +46,25 @@ public class WebTests
         return Stubs.Answer<int>(done => { server.uploadSnapShotEvent += (s, e) => done(e); server.uploadSnapShotAsync(pwid, picData); });
     }
 
+    // Answers one call on a port of its own with the given text; gives back the URL and body sent.
+    static string[] ServeOnce(string answer, Action<webserver> call)
+    {
+        var listener = new HttpListener();
+        listener.Prefixes.Add("http://127.0.0.1:18089/");
+        listener.Start();
+        try
+        {
+            call(new webserver("http://127.0.0.1:18089/"));
+            HttpListenerContext context = listener.GetContext();
+            string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+            byte[] bytes = Encoding.UTF8.GetBytes(answer);
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+            return new[] { context.Request.RawUrl, body };
+        }
+        finally { listener.Stop(); }
+    }
+
     [Fact]
     public void SettingsAnswerTheServiceSettings()
     {
@@ -68,6 +88,15 @@ public class WebTests
         Assert.Equal("anna@tracker.test", user.Eamil);
         Assert.Equal("http://tracker.test/report/1", user.ReportUrl);
         Assert.Equal("http://tracker.test/profile/1", user.ProfileUrl);
+    }
+
+    [Fact]
+    public void LoginSendsThePasswordInTheBodyNotTheUrl()
+    {
+        string[] sent = null;
+        Stubs.Answer<userinfo>(done => sent = ServeOnce("", client => { client.user_loginEvent += (s, e) => done(e); client.user_loginAsync("anna", "secret"); }));
+        Assert.DoesNotContain("secret", sent[0]);
+        Assert.Contains("password=secret", sent[1]);
     }
 
     [Fact]

@@ -154,14 +154,18 @@ namespace web
         }
 
 
-        private void user_loginComplited(IAsyncResult result)
+        private void user_loginComplited(IAsyncResult result, byte[] postBytes)
         {
             userinfo rusult = new userinfo();
 
 
             try
             {
-                HttpWebResponse response = ((HttpWebRequest)result.AsyncState).EndGetResponse(result) as HttpWebResponse;
+                HttpWebRequest request = result.AsyncState as HttpWebRequest;
+                Stream postStream = request.EndGetRequestStream(result);
+                postStream.Write(postBytes, 0, postBytes.Length);
+                postStream.Close();
+                HttpWebResponse response = request.GetResponse() as HttpWebResponse;
                 Stream streamResponse = response.GetResponseStream();
                 StreamReader streamRead = new StreamReader(streamResponse);
                 String Response = RemoveTags(streamRead.ReadToEnd());
@@ -229,14 +233,14 @@ namespace web
             datas = datas + "user=" + WebUtility.UrlEncode(user) + "&";
             datas = datas + "password=" + WebUtility.UrlEncode(password);
             datas = "key=" + API_KEY + "&action=login&" + datas;
-            string url = serurl + "index.php?" + datas;
+            string url = serurl + "index.php";
+            byte[] postBytes = Encoding.ASCII.GetBytes(datas);
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
-            request.ContentLength = 0;
-            request.ContentType = "application/xml";
-            request.BeginGetResponse(new AsyncCallback(user_loginComplited), request);
+            request.ContentLength = postBytes.Length;
+            request.BeginGetRequestStream(result => user_loginComplited(result, postBytes), request);
         }
         // ---------------- end -------------------
 
