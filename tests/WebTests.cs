@@ -184,4 +184,10 @@ public class WebTests
         }
         finally { service.ConnectionLimit = limit; }
     }
+
+    [Fact]
+    public void UploadAnswersZeroWhenTheServiceAnswersNoNumber()
+    {
+        Assert.Equal(0, Stubs.Answer<int>(done => ServeOnce("<html>Server error</html>", client => { client.uploadSnapShotEvent += (s, e) => done(e); client.uploadSnapShotAsync("1", "AAAA"); })));
+    }
 }

@@ -563,9 +563,11 @@ namespace web
 
 
 
+            short snapshots;
+            Int16.TryParse(sresult, out snapshots);
             if (uploadSnapShotEventHandler_hanlder != null)
             {
-                uploadSnapShotEventHandler_hanlder(new object(), Convert.ToInt16(sresult));
+                uploadSnapShotEventHandler_hanlder(new object(), snapshots);
             }
         }
 
