@@ -58,6 +58,7 @@ public class WebTests
             HttpListenerContext context = listener.GetContext();
             string body = new StreamReader(context.Request.InputStream).ReadToEnd();
             byte[] bytes = Encoding.UTF8.GetBytes(answer);
+            context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
             return new[] { context.Request.RawUrl, body };
