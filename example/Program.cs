@@ -50,9 +50,9 @@ static class Program
 
         server.project_infoAsync(login.User_Id);
         answered.WaitOne();
-        if (!projects[0].Success)
+        if (projects.Length == 0 || !projects[0].Success)
         {
-            Console.WriteLine("projects: " + projects[0].Error);
+            Console.WriteLine("projects: " + (projects.Length == 0 ? "none" : projects[0].Error));
             return 1;
         }
         foreach (projectinfo p in projects)

@@ -127,6 +127,12 @@ public class WebTests
     }
 
     [Fact]
+    public void AUserWithoutProjectsGetsAnEmptyList()
+    {
+        Assert.Empty(Projects("9"));
+    }
+
+    [Fact]
     public void ProjectsFollowTheOrderAsked()
     {
         Assert.Equal(new[] { "11", "10" }, Projects("1", "project_title").Select(p => p.ProjectId));

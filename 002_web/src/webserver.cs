@@ -305,11 +305,13 @@ namespace web
                             }
                         }
                     }
-                    rusult[0].Success = true;
+                    if (rusult.Count > 0)
+                        rusult[0].Success = true;
                 }
                 else
                 {
-                    rusult[0].Success = false;
+                    if (rusult.Count > 0)
+                        rusult[0].Success = false;
                 }
             }
             catch (Exception e)
