@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading.Tasks;
 using web;
 using Xunit;
 
@@ -46,7 +47,8 @@ public class WebTests
         return Stubs.Answer<int>(done => { server.uploadSnapShotEvent += (s, e) => done(e); server.uploadSnapShotAsync(pwid, picData); });
     }
 
-    // Answers one call on a port of its own with the given text; gives back the URL and body sent.
+    // Answers one call on a port of its own with the given text, from another thread, as the call may
+    // wait for its answer on the caller's; gives back the URL and body sent.
     static string[] ServeOnce(string answer, Action<webserver> call)
     {
         var listener = new HttpListener();
@@ -54,14 +56,17 @@ public class WebTests
         listener.Start();
         try
         {
+            Task<string[]> served = listener.GetContextAsync().ContinueWith(context =>
+            {
+                string body = new StreamReader(context.Result.Request.InputStream).ReadToEnd();
+                byte[] bytes = Encoding.UTF8.GetBytes(answer);
+                context.Result.Response.ContentLength64 = bytes.Length;
+                context.Result.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Result.Response.Close();
+                return new[] { context.Result.Request.RawUrl, body };
+            });
             call(new webserver("http://127.0.0.1:18089/"));
-            HttpListenerContext context = listener.GetContext();
-            string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-            byte[] bytes = Encoding.UTF8.GetBytes(answer);
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
-            return new[] { context.Request.RawUrl, body };
+            return served.Result;
         }
         finally { listener.Stop(); }
     }
