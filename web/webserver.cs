@@ -11,14 +11,14 @@ namespace web
 {
     public class webserver
     {
-        private String serurl = "";
+        private String serverUrl = "";
         private String API_KEY = "YOUR_API_KEY";
         public delegate void OwnerChangedEventHandler(object s, string newOwner);
         private OwnerChangedEventHandler FooEventHandler;
 
         public webserver(string url)
         {
-            serurl = url;
+            serverUrl = url;
         }
 
         public event OwnerChangedEventHandler FooEvent
@@ -57,20 +57,20 @@ namespace web
             new ManualResetEvent(false);
 
         public delegate void AppSettingEventHandler(object s, appsetting e);
-        private AppSettingEventHandler AppSettingEventHandler_hanlder;
+        private AppSettingEventHandler AppSettingEventHandler_handler;
         public event AppSettingEventHandler AppSettingEvent
         {
-            add { AppSettingEventHandler_hanlder += value; }
-            remove { AppSettingEventHandler_hanlder -= value; }
+            add { AppSettingEventHandler_handler += value; }
+            remove { AppSettingEventHandler_handler -= value; }
         }
 
 
-        private void AppSettingComplited(IAsyncResult result)
+        private void AppSettingCompleted(IAsyncResult result)
         {
-            appsetting rusult = new appsetting();
+            appsetting settings = new appsetting();
 
 
-            int procountid = -1;
+            int projectIndex = -1;
             try
             {
                 HttpWebResponse response = ((HttpWebRequest)result.AsyncState).EndGetResponse(result) as HttpWebResponse;
@@ -92,71 +92,71 @@ namespace web
                                     case "appsetting":
                                         break;
                                     case "about":
-                                        rusult.AboutUrl = reader.ReadString();
+                                        settings.AboutUrl = reader.ReadString();
                                         break;
                                     case "forgot":
-                                        rusult.ForgotUrl = reader.ReadString();
+                                        settings.ForgotUrl = reader.ReadString();
                                         break;
                                     case "help":
-                                        rusult.HelpUrl = reader.ReadString();
+                                        settings.HelpUrl = reader.ReadString();
                                         break;
                                     case "newaccount":
-                                        rusult.NewAccoutUrl = reader.ReadString();
+                                        settings.NewAccoutUrl = reader.ReadString();
                                         break;
                                     case "watermark":
-                                        rusult.WaterMark = reader.ReadString();
+                                        settings.WaterMark = reader.ReadString();
                                         break;
                                 }
                             }
                         }
                     }
-                    rusult.Success = true;
+                    settings.Success = true;
                 }
                 else
                 {
-                    rusult.Success = false;
-                    rusult.Error = "Invalid User/Password !";
+                    settings.Success = false;
+                    settings.Error = "Invalid User/Password !";
                 }
             }
             catch (Exception e)
             {
-                rusult.Error =  "Connection Error !";
-                rusult.Success = false;
+                settings.Error =  "Connection Error !";
+                settings.Success = false;
             }
 
 
 
-            if (AppSettingEventHandler_hanlder != null)
+            if (AppSettingEventHandler_handler != null)
             {
-                AppSettingEventHandler_hanlder(new object(), rusult);
+                AppSettingEventHandler_handler(new object(), settings);
             }
         }
 
         public void AppSettingAsync()
         {
             string datas = "";
-            string url = serurl + "index.php?key=" + API_KEY + "&action=appsetting&";
+            string url = serverUrl + "index.php?key=" + API_KEY + "&action=appsetting&";
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
             request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
             request.ContentLength = 0;
             request.ContentType = "application/xml";
-            request.BeginGetResponse(new AsyncCallback(AppSettingComplited), request);
+            request.BeginGetResponse(new AsyncCallback(AppSettingCompleted), request);
         }
 
         //--------------------------------------------------------
         public delegate void user_loginEventHandler(object s, userinfo e);
-        private user_loginEventHandler user_loginEventHandler_hanlder;
+        private user_loginEventHandler user_loginEventHandler_handler;
         public event user_loginEventHandler user_loginEvent
         {
-            add { user_loginEventHandler_hanlder += value; }
-            remove { user_loginEventHandler_hanlder -= value; }
+            add { user_loginEventHandler_handler += value; }
+            remove { user_loginEventHandler_handler -= value; }
         }
 
 
-        private void user_loginComplited(IAsyncResult result, byte[] postBytes)
+        private void user_loginCompleted(IAsyncResult result, byte[] postBytes)
         {
-            userinfo rusult = new userinfo();
+            userinfo user = new userinfo();
 
 
             try
@@ -184,46 +184,46 @@ namespace web
                                     case "userinfo":
                                         break;
                                     case "user_id":
-                                        rusult.User_Id = reader.ReadString();
+                                        user.User_Id = reader.ReadString();
                                         break;
                                     case "user":
-                                        rusult.User = reader.ReadString();
+                                        user.User = reader.ReadString();
                                         break;
                                     case "username":
-                                        rusult.UserName = reader.ReadString();
+                                        user.UserName = reader.ReadString();
                                         break;
                                     case "eamil":
-                                        rusult.Eamil = reader.ReadString();
+                                        user.Eamil = reader.ReadString();
                                         break;
                                     case "report":
-                                        rusult.ReportUrl = reader.ReadString();
+                                        user.ReportUrl = reader.ReadString();
                                         break;
                                     case "profile":
-                                        rusult.ProfileUrl = reader.ReadString();
+                                        user.ProfileUrl = reader.ReadString();
                                         break;
                                 }
                             }
                         }
                     }
-                    rusult.Success = true;
+                    user.Success = true;
                 }
                 else
                 {
-                    rusult.Success = false;
-                    rusult.Error = "Invalid User/Password !";
+                    user.Success = false;
+                    user.Error = "Invalid User/Password !";
                 }
             }
             catch (Exception e)
             {
-                rusult.Error = "Connection Error !";
-                rusult.Success = false;
+                user.Error = "Connection Error !";
+                user.Success = false;
             }
 
 
 
-            if (user_loginEventHandler_hanlder != null)
+            if (user_loginEventHandler_handler != null)
             {
-                user_loginEventHandler_hanlder(new object(), rusult);
+                user_loginEventHandler_handler(new object(), user);
             }
         }
 
@@ -233,14 +233,14 @@ namespace web
             datas = datas + "user=" + WebUtility.UrlEncode(user) + "&";
             datas = datas + "password=" + WebUtility.UrlEncode(password);
             datas = "key=" + API_KEY + "&action=login&" + datas;
-            string url = serurl + "index.php";
+            string url = serverUrl + "index.php";
             byte[] postBytes = Encoding.ASCII.GetBytes(datas);
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
             request.ContentLength = postBytes.Length;
-            request.BeginGetRequestStream(result => user_loginComplited(result, postBytes), request);
+            request.BeginGetRequestStream(result => user_loginCompleted(result, postBytes), request);
         }
         // ---------------- end -------------------
 
@@ -253,10 +253,10 @@ namespace web
             remove { project_infoEventHandler_handler -= value; }
         }
 
-        private void project_infoComplited(IAsyncResult result)
+        private void project_infoCompleted(IAsyncResult result)
         {
-            List<projectinfo> rusult = new List<projectinfo>();
-            int procountid = -1;
+            List<projectinfo> projects = new List<projectinfo>();
+            int projectIndex = -1;
             try
             {
                 HttpWebResponse response = ((HttpWebRequest)result.AsyncState).EndGetResponse(result) as HttpWebResponse;
@@ -276,59 +276,59 @@ namespace web
                                 switch (reader.Name)
                                 {
                                     case "projectinfo":
-                                        rusult.Add(new projectinfo());
-                                        procountid++;
+                                        projects.Add(new projectinfo());
+                                        projectIndex++;
                                         break;
                                     case "project_id":
-                                        rusult[procountid].ProjectId = reader.ReadString();
+                                        projects[projectIndex].ProjectId = reader.ReadString();
                                         break;
                                     case "project_title":
-                                        rusult[procountid].ProjectTitle = reader.ReadString();
+                                        projects[projectIndex].ProjectTitle = reader.ReadString();
                                         break;
                                     case "project_by":
-                                        rusult[procountid].ProjectBy = reader.ReadString();
+                                        projects[projectIndex].ProjectBy = reader.ReadString();
                                         break;
                                     case "project_desc":
-                                        rusult[procountid].ProjectDesc = reader.ReadString();
+                                        projects[projectIndex].ProjectDesc = reader.ReadString();
                                         break;
 
                                     case "project_capt":
-                                        rusult[procountid].ProjectCapTime = reader.ReadString();
+                                        projects[projectIndex].ProjectCapTime = reader.ReadString();
                                         break;
                                     case "project_caph":
-                                        rusult[procountid].ProjectCapHight = reader.ReadString();
+                                        projects[projectIndex].ProjectCapHight = reader.ReadString();
                                         break;
                                     case "project_capw":
-                                        rusult[procountid].ProjectCapWidth = reader.ReadString();
+                                        projects[projectIndex].ProjectCapWidth = reader.ReadString();
                                         break;
                                 }
                             }
                         }
                     }
-                    if (rusult.Count > 0)
-                        rusult[0].Success = true;
+                    if (projects.Count > 0)
+                        projects[0].Success = true;
                 }
                 else
                 {
-                    if (rusult.Count > 0)
-                        rusult[0].Success = false;
+                    if (projects.Count > 0)
+                        projects[0].Success = false;
                 }
             }
             catch (Exception e)
             {
-                if (procountid < 0)
+                if (projectIndex < 0)
                 {
-                    rusult.Add(new projectinfo());
+                    projects.Add(new projectinfo());
                 }
-                rusult[0].Error = "Connection Error !";
-                rusult[0].Success = false;
+                projects[0].Error = "Connection Error !";
+                projects[0].Success = false;
             }
 
           
 
             if (project_infoEventHandler_handler != null)
             {
-                project_infoEventHandler_handler(new object(), rusult.ToArray());
+                project_infoEventHandler_handler(new object(), projects.ToArray());
             }
         }
 
@@ -345,27 +345,27 @@ namespace web
             {
                 datas = datas + "&orderby=" + WebUtility.UrlEncode(ShortBy);
             }
-            string url = serurl + "index.php?key=" + API_KEY + "&action=project&" + datas;
+            string url = serverUrl + "index.php?key=" + API_KEY + "&action=project&" + datas;
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
             request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
             request.ContentLength = 0;
             request.ContentType = "application/xml";
-            request.BeginGetResponse(new AsyncCallback(project_infoComplited), request);
+            request.BeginGetResponse(new AsyncCallback(project_infoCompleted), request);
         }
         // ---------------- end -------------------
 
         // ---------------- projectwork_start  -------------------
         public delegate void projectworkEventHandler(object s, projectwork e);
-        private projectworkEventHandler projectworkEventHandler_hanlder;
+        private projectworkEventHandler projectworkEventHandler_handler;
         public event projectworkEventHandler projectworkEvent
         {
-            add { projectworkEventHandler_hanlder += value; }
-            remove { projectworkEventHandler_hanlder -= value; }
+            add { projectworkEventHandler_handler += value; }
+            remove { projectworkEventHandler_handler -= value; }
         }
-        private void projectworkComplited(IAsyncResult result, byte[] postBytes)
+        private void projectworkCompleted(IAsyncResult result, byte[] postBytes)
         {
-            projectwork rusult = new projectwork();
+            projectwork work = new projectwork();
             try
             {
                 HttpWebRequest request = result.AsyncState as HttpWebRequest;
@@ -392,31 +392,31 @@ namespace web
                                     case "projectwork":
                                         break;
                                     case "projectwork_id":
-                                        rusult.ProjectWorkId = reader.ReadString();
+                                        work.ProjectWorkId = reader.ReadString();
                                         break;
                                 }
                             }
                         }
                     }
-                    rusult.Success = true;
+                    work.Success = true;
                 }
                 else
                 {
-                    rusult.Success = false;
-                    rusult.Error = "Connection Error !";
+                    work.Success = false;
+                    work.Error = "Connection Error !";
                 }
             }
             catch (Exception e)
             {
-                rusult.Error = "Connection Error !";
-                rusult.Success = false;
+                work.Error = "Connection Error !";
+                work.Success = false;
             }
 
 
 
-            if (projectworkEventHandler_hanlder != null)
+            if (projectworkEventHandler_handler != null)
             {
-                projectworkEventHandler_hanlder(new object(), rusult);
+                projectworkEventHandler_handler(new object(), work);
             }
         }
 
@@ -431,7 +431,7 @@ namespace web
             datas = datas + "note= " + WebUtility.UrlEncode(note) + "&";
             datas = datas + "backnote= " + WebUtility.UrlEncode(back_note);
             datas = "key=" + API_KEY + "&action=prowork&" + datas;
-            string url = serurl + "index.php";
+            string url = serverUrl + "index.php";
             byte[] postBytes = Encoding.ASCII.GetBytes(datas);
 
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
@@ -440,7 +440,7 @@ namespace web
             request.KeepAlive = false;
             request.ProtocolVersion = HttpVersion.Version10;
             request.ContentLength = postBytes.Length;
-            request.BeginGetRequestStream(result => projectworkComplited(result, postBytes), request);
+            request.BeginGetRequestStream(result => projectworkCompleted(result, postBytes), request);
         }
         public void projectwork_startAsync(string user_id, string project_id, string work_type, string note)
         {
@@ -455,16 +455,16 @@ namespace web
 
         // ---------------- projectwork_stop  -------------------
         public delegate void projectworkstopEventHandler(object s, projectwork e);
-        private projectworkstopEventHandler projectworkstopEventHandler_hanlder;
+        private projectworkstopEventHandler projectworkstopEventHandler_handler;
         public event projectworkstopEventHandler projectworstopkEvent
         {
-            add { projectworkstopEventHandler_hanlder += value; }
-            remove { projectworkstopEventHandler_hanlder -= value; }
+            add { projectworkstopEventHandler_handler += value; }
+            remove { projectworkstopEventHandler_handler -= value; }
         }
 
-        private void projectworkstopComplited(IAsyncResult result)
+        private void projectworkstopCompleted(IAsyncResult result)
         {
-            projectwork rusult = new projectwork();
+            projectwork work = new projectwork();
             try
             {
                 HttpWebResponse response = ((HttpWebRequest)result.AsyncState).EndGetResponse(result) as HttpWebResponse;
@@ -486,31 +486,31 @@ namespace web
                                     case "projectwork":
                                         break;
                                     case "projectwork_id":
-                                        rusult.ProjectWorkId = reader.ReadString();
+                                        work.ProjectWorkId = reader.ReadString();
                                         break;
                                 }
                             }
                         }
                     }
-                    rusult.Success = true;
+                    work.Success = true;
                 }
                 else
                 {
-                    rusult.Success = false;
-                    rusult.Error = "Connection Error !";
+                    work.Success = false;
+                    work.Error = "Connection Error !";
                 }
             }
             catch (Exception e)
             {
-                rusult.Error = "Connection Error !";
-                rusult.Success = false;
+                work.Error = "Connection Error !";
+                work.Success = false;
             }
 
 
 
-            if (projectworkstopEventHandler_hanlder != null)
+            if (projectworkstopEventHandler_handler != null)
             {
-                projectworkstopEventHandler_hanlder(new object(), rusult);
+                projectworkstopEventHandler_handler(new object(), work);
             }
         }
 
@@ -521,14 +521,14 @@ namespace web
             datas = datas + "pwid=" + WebUtility.UrlEncode(project_work_id) + "&";
             datas = datas + "note=" + WebUtility.UrlEncode(notes);
             datas = "key=" + API_KEY + "&action=proworkstop&" + datas;
-            string url = serurl + "index.php?" + datas;
+            string url = serverUrl + "index.php?" + datas;
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
             request.ContentLength = 0;
             request.ContentType = "application/xml";
-            request.BeginGetResponse(new AsyncCallback(projectworkstopComplited), request);
+            request.BeginGetResponse(new AsyncCallback(projectworkstopCompleted), request);
         }
 
         // ---------------- end -------------------
@@ -536,14 +536,14 @@ namespace web
 
         // ---------------- uploadSnapShot  -------------------
         public delegate void uploadSnapShotEventHandler(object s, int e);
-        private uploadSnapShotEventHandler uploadSnapShotEventHandler_hanlder;
+        private uploadSnapShotEventHandler uploadSnapShotEventHandler_handler;
         public event uploadSnapShotEventHandler uploadSnapShotEvent
         {
-            add { uploadSnapShotEventHandler_hanlder += value; }
-            remove { uploadSnapShotEventHandler_hanlder -= value; }
+            add { uploadSnapShotEventHandler_handler += value; }
+            remove { uploadSnapShotEventHandler_handler -= value; }
         }
 
-        private void uploadSnapShotComplited(IAsyncResult result, byte[] postBytes)
+        private void uploadSnapShotCompleted(IAsyncResult result, byte[] postBytes)
         {
             string sresult = "0";
             try
@@ -567,9 +567,9 @@ namespace web
 
             short snapshots;
             Int16.TryParse(sresult, out snapshots);
-            if (uploadSnapShotEventHandler_hanlder != null)
+            if (uploadSnapShotEventHandler_handler != null)
             {
-                uploadSnapShotEventHandler_hanlder(new object(), snapshots);
+                uploadSnapShotEventHandler_handler(new object(), snapshots);
             }
         }
 
@@ -579,7 +579,7 @@ namespace web
             datas = datas + "pwid=" + WebUtility.UrlEncode(project_work_id) + "&";
             datas = datas + "pic_data=" + WebUtility.UrlEncode(pic_data);
             datas = "key=" + API_KEY + "&action=uploadSnap&" + datas;
-            string url = serurl + "index.php";
+            string url = serverUrl + "index.php";
 
             byte[] postBytes = Encoding.ASCII.GetBytes(datas);
             HttpWebRequest request = (HttpWebRequest) HttpWebRequest.Create(url);
@@ -589,7 +589,7 @@ namespace web
             request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
             request.ContentLength = postBytes.Length;
-            request.BeginGetRequestStream(result => uploadSnapShotComplited(result, postBytes), request);
+            request.BeginGetRequestStream(result => uploadSnapShotCompleted(result, postBytes), request);
         }
 
         // ---------------- end -------------------
