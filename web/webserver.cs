@@ -69,8 +69,6 @@ namespace web
         {
             appsetting settings = new appsetting();
 
-
-            int projectIndex = -1;
             try
             {
                 HttpWebResponse response = ((HttpWebRequest)result.AsyncState).EndGetResponse(result) as HttpWebResponse;
@@ -118,7 +116,7 @@ namespace web
                     settings.Error = "Invalid User/Password !";
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 settings.Error =  "Connection Error !";
                 settings.Success = false;
@@ -134,10 +132,8 @@ namespace web
 
         public void AppSettingAsync()
         {
-            string datas = "";
             string url = serverUrl + "index.php?key=" + API_KEY + "&action=appsetting&";
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
-            request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
             request.ContentLength = 0;
             request.ContentType = "application/xml";
@@ -213,7 +209,7 @@ namespace web
                     user.Error = "Invalid User/Password !";
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 user.Error = "Connection Error !";
                 user.Success = false;
@@ -238,7 +234,6 @@ namespace web
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Method = "POST";
             request.ContentLength = postBytes.Length;
             request.BeginGetRequestStream(result => user_loginCompleted(result, postBytes), request);
         }
@@ -314,7 +309,7 @@ namespace web
                         projects[0].Success = false;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 if (projectIndex < 0)
                 {
@@ -347,7 +342,6 @@ namespace web
             }
             string url = serverUrl + "index.php?key=" + API_KEY + "&action=project&" + datas;
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
-            request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
             request.ContentLength = 0;
             request.ContentType = "application/xml";
@@ -369,7 +363,7 @@ namespace web
             try
             {
                 HttpWebRequest request = result.AsyncState as HttpWebRequest;
-                Stream postStream = (result.AsyncState as HttpWebRequest).EndGetRequestStream(result);
+                Stream postStream = request.EndGetRequestStream(result);
                 postStream.Write(postBytes, 0, postBytes.Length);
                 postStream.Close();
                 WebResponse response = request.GetResponse();
@@ -406,7 +400,7 @@ namespace web
                     work.Error = "Connection Error !";
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 work.Error = "Connection Error !";
                 work.Success = false;
@@ -500,7 +494,7 @@ namespace web
                     work.Error = "Connection Error !";
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 work.Error = "Connection Error !";
                 work.Success = false;
@@ -523,8 +517,6 @@ namespace web
             datas = "key=" + API_KEY + "&action=proworkstop&" + datas;
             string url = serverUrl + "index.php?" + datas;
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
-            request.Method = "POST";
-            request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
             request.ContentLength = 0;
             request.ContentType = "application/xml";
@@ -549,7 +541,7 @@ namespace web
             try
             {
                 HttpWebRequest request = result.AsyncState as HttpWebRequest;
-                Stream postStream = (result.AsyncState as HttpWebRequest).EndGetRequestStream(result);
+                Stream postStream = request.EndGetRequestStream(result);
                 postStream.Write(postBytes, 0, postBytes.Length);
                 postStream.Close();
                 WebResponse response = request.GetResponse();
@@ -558,9 +550,8 @@ namespace web
                 sresult = RemoveTags(streamRead.ReadToEnd());
                 response.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string strerror = Convert.ToString(e.InnerException);
             }
 
 
@@ -587,7 +578,6 @@ namespace web
             request.ProtocolVersion = HttpVersion.Version10;
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Method = "POST";
             request.ContentLength = postBytes.Length;
             request.BeginGetRequestStream(result => uploadSnapShotCompleted(result, postBytes), request);
         }
