@@ -15,11 +15,11 @@ namespace MaxTool.Data
         private DataSet ds;
         private SqlDataReader dr;
         private SqlCommand cmd;
-        private string ConS = "";
+        private string connectionString = "";
 
         public SQLDB(string ConString)
         {
-            ConS = ConString;
+            connectionString = ConString;
             newObj();
         }
 
@@ -29,7 +29,7 @@ namespace MaxTool.Data
         /// </summary>
         private void newObj()
         {
-            con = new SqlConnection(ConS);
+            con = new SqlConnection(connectionString);
             dap = new SqlDataAdapter();
             ds = new DataSet();   // Return dataset
             cmd = new SqlCommand();
@@ -70,7 +70,7 @@ namespace MaxTool.Data
                 con.Close();
                 return true;
             }
-            catch (Exception exep)
+            catch (Exception)
             {
                 con.Close();
                 return false;
@@ -88,7 +88,7 @@ namespace MaxTool.Data
                 con.Close();
                 return true;
             }
-            catch (Exception exep)
+            catch (Exception)
             {
                 con.Close();
                 return false;
