@@ -15,11 +15,11 @@ namespace web
             set { forgot = value; }
         }
 
-        private string newaccout;
+        private string newaccount;
         public string NewAccoutUrl
         {
-            get { return newaccout; }
-            set { newaccout = value; }
+            get { return newaccount; }
+            set { newaccount = value; }
         }
 
         private string help;

@@ -40,11 +40,11 @@ namespace web
         /// Capture time, height and width are plain strings, so no number or range check happens
         /// here. Any parsing is left to whoever reads them.
         /// </summary>
-        private string projeccapt;
+        private string projectcapt;
         public string ProjectCapTime
         {
-            get { return projeccapt; }
-            set { projeccapt = value; }
+            get { return projectcapt; }
+            set { projectcapt = value; }
         }
 
         private string projectcaph;

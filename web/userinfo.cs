@@ -8,11 +8,11 @@ namespace web
 	/// </summary>
 	public class userinfo
 	{
-        private string eamil;
+        private string email;
         public string Eamil
         {
-            get { return eamil; }
-            set { eamil = value; }
+            get { return email; }
+            set { email = value; }
         }
 
         private string username;

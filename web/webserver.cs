@@ -332,13 +332,13 @@ namespace web
             project_infoAsync(UserId, "");
         }
 
-        public void project_infoAsync(string UserId, string ShortBy)
+        public void project_infoAsync(string UserId, string SortBy)
         {
             string datas = "";
             datas = datas + "uid=" + WebUtility.UrlEncode(UserId);
-            if (ShortBy != "")
+            if (SortBy != "")
             {
-                datas = datas + "&orderby=" + WebUtility.UrlEncode(ShortBy);
+                datas = datas + "&orderby=" + WebUtility.UrlEncode(SortBy);
             }
             string url = serverUrl + "index.php?key=" + API_KEY + "&action=project&" + datas;
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
